@@ -182,7 +182,7 @@ namespace PowerOfficeImport
                     EndPointHost = GoApi.Core.Global.Settings.EndPointMode.Production
                 });
 
-                StreamWriter filSaldo = new StreamWriter(Filnavn);
+                using StreamWriter filSaldo = new StreamWriter(Filnavn);
 
                 // Writes one trial balance per month, taken on the month's last day: Aar 2024,
                 // period 2 gives 29 Feb 2024. If PerFra is greater than PerTil, no rows are
@@ -288,7 +288,7 @@ namespace PowerOfficeImport
 
                 if (ImpAlder && FilnavnAlder != "")
                 {
-                    StreamWriter filAlder = new StreamWriter(FilnavnAlder);
+                    using StreamWriter filAlder = new StreamWriter(FilnavnAlder);
 
                     filAlder.WriteLine("#KUNDER");
                     foreach (var record in goApiClient.Customer.Get())
@@ -327,7 +327,7 @@ namespace PowerOfficeImport
 
                 if (ImpTimer && FilnavnTimer != "")
                 {
-                    StreamWriter filTimer = new StreamWriter(FilnavnTimer);
+                    using StreamWriter filTimer = new StreamWriter(FilnavnTimer);
 
                     var dateFra = new DateTime(Aar, PerFra, 1);
                     var dateTil = new DateTime(Aar, PerTil, DateTime.DaysInMonth(Aar, PerTil));

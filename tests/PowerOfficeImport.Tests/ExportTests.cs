@@ -55,6 +55,10 @@ namespace PowerOfficeImport.Tests
             Assert.Contains("1\t1920\tBank\t75000\t0", rows);
             Assert.Contains("2\t1920\tBank\t63000\t0", rows);
             Assert.Contains("2\t3000\tSalgsinntekt\t-43750\t-300000", rows);
+
+            // A month past 12 stops at the error box, with the months before it kept in the file.
+            Assert.False(Run(10000, "/CLI:demo", "/AAR:2025", "/PERFRA:1", "/PERTIL:13", "/FIL:" + F("feil.txt")), "the program exited");
+            Assert.Equal(72, File.ReadAllLines(F("feil.txt")).Length);
         }
 
         [Fact]
