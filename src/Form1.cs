@@ -199,9 +199,9 @@ namespace PowerOfficeImport
 
                         var datePeriode = new DateTime(Aar, iPer, DateTime.DaysInMonth(Aar, iPer));
 
-                        foreach (var records in goApiClient.Reporting.TrialBalance.Get(datePeriode))
+                        foreach (var record in goApiClient.Reporting.TrialBalance.Get(datePeriode))
                         {
-                            filSaldo.WriteLine(iPer.ToString() + "\t" + records.AccountCode.ToString() + "\t" + records.AccountName + "\t" + records.Balance.ToString() + "\t" + records.Budget.ToString());
+                            filSaldo.WriteLine(iPer.ToString() + "\t" + record.AccountCode.ToString() + "\t" + record.AccountName + "\t" + record.Balance.ToString() + "\t" + record.Budget.ToString());
                         }
                     }
                 }
@@ -269,13 +269,13 @@ namespace PowerOfficeImport
                                 // In TRANSIB mode, accounts below MinRes are read from the
                                 // earliest date, so their rows include every earlier posting. All
                                 // other accounts start at dateFra.
-                                var datFra = (Modus == "TRANSIB" && string.Compare(iKto.ToString(), MinRes) < 0) ? DateTime.MinValue : dateFra;
-                                var txnQuery = goApiClient.Reporting.AccountTransactions.Get(iKto, datFra, dateTil);
+                                var dateFraKto = (Modus == "TRANSIB" && string.Compare(iKto.ToString(), MinRes) < 0) ? DateTime.MinValue : dateFra;
+                                var txnQuery = goApiClient.Reporting.AccountTransactions.Get(iKto, dateFraKto, dateTil);
 
-                                foreach (var records in txnQuery)
+                                foreach (var record in txnQuery)
                                 {
-                                    filSaldo.WriteLine(iKto.ToString() + "\t" + records.Date.Year.ToString() + "\t" + records.Date.Month.ToString() + "\t" + records.Date.Day.ToString() + "\t" +
-                                        records.Amount.ToString() + "\t" + records.DepartmentCode + "\t" + records.ProjectCode + "\t" + records.ProductCode + "\t" + records.Dim1Code + "\t" + records.Dim2Code + "\t" + records.Dim3Code);
+                                    filSaldo.WriteLine(iKto.ToString() + "\t" + record.Date.Year.ToString() + "\t" + record.Date.Month.ToString() + "\t" + record.Date.Day.ToString() + "\t" +
+                                        record.Amount.ToString() + "\t" + record.DepartmentCode + "\t" + record.ProjectCode + "\t" + record.ProductCode + "\t" + record.Dim1Code + "\t" + record.Dim2Code + "\t" + record.Dim3Code);
                                 }
                             }
                         }
@@ -331,9 +331,9 @@ namespace PowerOfficeImport
 
                     var dateFra = new DateTime(Aar, PerFra, 1);
                     var dateTil = new DateTime(Aar, PerTil, DateTime.DaysInMonth(Aar, PerTil));
-                    var query1 = goApiClient.Reporting.TimeTransactions.Get(dateFra, dateTil);
+                    var queryTimer = goApiClient.Reporting.TimeTransactions.Get(dateFra, dateTil);
 
-                    foreach(var postTid in query1)
+                    foreach(var postTid in queryTimer)
                     {
                         // An entry without a date gets empty date fields, so every row keeps 13
                         // columns.
