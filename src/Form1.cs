@@ -54,73 +54,71 @@ namespace PowerOfficeImport
 
             for (int i = 0; i < args.Length; i++)
             {
-                string str = args[i];
-
-                if (str.ToUpper().StartsWith("/CLI:"))
+                if (args[i].ToUpper().StartsWith("/CLI:"))
                 {
                     // The offset is the length of the prefix: "/CLI:" has 5 characters.
                     clientKey = args[i].Substring(5);
                 }
 
-                if (str.ToUpper().StartsWith("/AAR:"))
+                if (args[i].ToUpper().StartsWith("/AAR:"))
                 {
                     Aar = int.Parse(args[i].Substring(5));
                 }
 
-                if (str.ToUpper().StartsWith("/PERFRA:"))
+                if (args[i].ToUpper().StartsWith("/PERFRA:"))
                 {
                     PerFra = int.Parse(args[i].Substring(8));
                 }
-                if (str.ToUpper().StartsWith("/PERTIL:"))
+                if (args[i].ToUpper().StartsWith("/PERTIL:"))
                 {
                     PerTil = int.Parse(args[i].Substring(8));
                 }
 
-                if (str.ToUpper().StartsWith("/FIL:"))
+                if (args[i].ToUpper().StartsWith("/FIL:"))
                 {
                     Filnavn = args[i].Substring(5);
                 }
 
-                if (str.ToUpper().StartsWith("/FILKTO:"))
+                if (args[i].ToUpper().StartsWith("/FILKTO:"))
                 {
                     FilnavnKto = args[i].Substring(8);
                 }
 
-                if (str.ToUpper().StartsWith("/FILALDER:"))
+                if (args[i].ToUpper().StartsWith("/FILALDER:"))
                 {
                     FilnavnAlder = args[i].Substring(10);
                 }
                 // No value is read here, so any text after /IMPALDER still sets the flag.
-                if (str.ToUpper().StartsWith("/IMPALDER"))
+                if (args[i].ToUpper().StartsWith("/IMPALDER"))
                 {
                     ImpAlder = true;
                 }
 
-                if (str.ToUpper().StartsWith("/FILTIMER:"))
+                if (args[i].ToUpper().StartsWith("/FILTIMER:"))
                 {
                     FilnavnTimer = args[i].Substring(10);
                 }
-                if (str.ToUpper().StartsWith("/IMPTIMER"))
+                if (args[i].ToUpper().StartsWith("/IMPTIMER"))
                 {
                     ImpTimer = true;
                 }
 
-                if (str.ToUpper().StartsWith("/MODUS:"))
+                if (args[i].ToUpper().StartsWith("/MODUS:"))
                 {
                     Modus = args[i].Substring(7);
                 }
 
-                if (str.ToUpper().StartsWith("/MINRES:"))
+                if (args[i].ToUpper().StartsWith("/MINRES:"))
                 {
                     MinRes = args[i].Substring(8);
                 }
 
-                if (str.ToUpper().StartsWith("/X:"))
+                if (args[i].ToUpper().StartsWith("/X:"))
                 {
                     XPos = int.Parse(args[i].Substring(3));
                 }
 
-                if (str.ToUpper().StartsWith("/Y:"))
+                if (args[i].ToUpper().StartsWith("/Y:"))
                 {
                     YPos = int.Parse(args[i].Substring(3));
                 }
@@ -136,7 +134,7 @@ namespace PowerOfficeImport
             // /X:500 /Y:400 places the window at (440, 370).
             if (XPos > 0 && YPos > 0)
             {
-                ((Form1)sender).Location = new Point(XPos - 60, YPos - 30);
+                Location = new Point(XPos - 60, YPos - 30);
             }
         }
 
