@@ -233,7 +233,7 @@ namespace PowerOfficeImport
                     
                     // Codes from the /FILKTO: file are merged with the codes in the trial balance.
                     // Only codes not already present are added.
-                    List<String> kodeListe = new List<String>(System.IO.File.ReadAllLines(FilnavnKto));
+                    List<String> kodeListe = new List<String>(File.ReadAllLines(FilnavnKto));
 
                     var trialBalanceQuery = goApiClient.Reporting.TrialBalance.Get(dateTil);
 
